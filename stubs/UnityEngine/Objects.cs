@@ -137,6 +137,7 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
+        public T[] GetComponents<T>() => components.Where(c => !c.destroyed).OfType<T>().ToArray();
         Component GetComponent(Type type) => components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed);
     }
 
@@ -168,6 +169,7 @@ namespace UnityEngine
 
         public Transform parent { get => _parent; set => SetParent(value); }
         public int childCount => children.Count;
+        public Transform GetChild(int index) => children[index];
 
         public void SetParent(Transform newParent, bool worldPositionStays = true)
         {
