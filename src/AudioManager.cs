@@ -377,10 +377,10 @@ public class AudioManager : MonoBehaviour
         {
             targetMusicVolume = 1;
 
-            audioSourceMusic[0].Stop();
-
             var playlist = playlists[currentPlaylist];
             playlist.songTimeCache = audioSourceMusic[0].time;
+
+            audioSourceMusic[0].Stop();
 
             currentPlaylist++;
             if (currentPlaylist >= playlists.Count)
