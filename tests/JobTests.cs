@@ -98,9 +98,12 @@ public class JobTests
         PlayerLoop.Run(1);
         Assert.Equal(6, nest.childCount);
         Assert.InRange(first.position.x, 1.9f, 2.1f);
-        PlayerLoop.Run(5);
-        Assert.True(first.gameObject.activeSelf || first.localScale.x < 1);
-        Assert.True(nest.childCount < 31);
+        float Left() => Vector3.Distance(first.position, nest.position);
+        for (int i = 0; i < 600 && Left() >= 1; i++) PlayerLoop.Frame();
+        PlayerLoop.Frame();
+        Assert.True(first.localScale.x < 1);
+        for (int i = 0; i < 600 && first.gameObject.activeSelf; i++) PlayerLoop.Frame();
+        Assert.InRange(Left(), .25f, .3f);
     }
 
     [Fact]

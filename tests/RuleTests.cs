@@ -135,12 +135,12 @@ public class GameRules
         var s = Play.Start();
         s.player.transform.position = s.stump.transform.position;
         PlayerLoop.Frame();
-        s.player.transform.position = s.shards[0].transform.position;
-        PlayerLoop.Frame();
-        Assert.Equal(2, s.glassShards.childCount);
-        Assert.False(s.winScreenSheep.activeSelf || s.winScreen.activeSelf);
         UnityEngine.Object.Destroy(s.shards[1].gameObject);
         PlayerLoop.Frame();
+        s.player.transform.position = s.shards[0].transform.position;
+        PlayerLoop.Frame();
+        Assert.Equal(1, s.glassShards.childCount);
+        Assert.False(s.winScreenSheep.activeSelf || s.winScreen.activeSelf);
         s.player.transform.position = s.shards[2].transform.position;
         PlayerLoop.Frame();
         Assert.True(s.winScreenSheep.activeSelf);
