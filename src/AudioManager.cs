@@ -270,13 +270,13 @@ public class AudioManager : MonoBehaviour
     {
         musicOn = false;
 
-        targetMusicVolume = 0;
         // Runs any pending fade action at once, so a switch that is still fading finishes before
         // the loops are queued.
         if (onMusicVolumeTargeted != null)
         {
             onMusicVolumeTargeted();
         }
+        targetMusicVolume = 0;
         onMusicVolumeTargeted = () =>
         {
             targetMusicVolume = 1;
@@ -296,9 +296,8 @@ public class AudioManager : MonoBehaviour
                 audioSourceMusic[i].clip = songs[i].clip;
                 audioSourceMusic[i].loop = true;
                 audioSourceMusic[i].Play();
+                audioSourceMusic[i].time = playlists[0].songTimeCache;
             }
-
-            audioSourceMusic[0].time = playlists[0].songTimeCache;
         };
 
         // The "off" sound plays only if a song had been running; bpm is 0 at startup and during
@@ -397,6 +396,7 @@ public class AudioManager : MonoBehaviour
             // The stamp is moved back by the resume offset, so the auto-advance in Update measures
             // from the song's real start.
             songStartStamp = Time.realtimeSinceStartup - playlist.songTimeCache;
+            songEndDelay = 0;
 
             bpm = song.bpm;
         };
@@ -429,6 +429,7 @@ public class AudioManager : MonoBehaviour
             audioSourceMusic[0].clip = song.clip;
             audioSourceMusic[0].Play();
             songStartStamp = Time.realtimeSinceStartup;
+            songEndDelay = 0;
 
             bpm = song.bpm;
         };

@@ -45,6 +45,15 @@ public class EndManager : MonoBehaviour
         cancelAction.performed += CancelAction_performed; ;
     }
 
+    // The actions are project-wide and outlive this object, so its handler goes with it.
+    void OnDestroy()
+    {
+        if (cancelAction != null)
+        {
+            cancelAction.performed -= CancelAction_performed;
+        }
+    }
+
     private void CancelAction_performed(InputAction.CallbackContext obj)
     {
         winScreen.SetActive(false);

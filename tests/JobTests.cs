@@ -128,6 +128,10 @@ public class JobTests
         Play.MusicOn();
         Assert.Equal("calm-1", am.audioSourceMusic[0].clip.name);
         Assert.Equal(90, am.bpm);
+        // Off again, every layer resumes where the loops were left.
+        am.OnStopPlay();
+        PlayerLoop.Run(1.2f);
+        Assert.Equal(am.audioSourceMusic[0].time, am.audioSourceMusic[1].time, 3);
     }
 
     [Fact]

@@ -124,6 +124,26 @@ public class AudioManagerRules
             while (playlist.currentSong == song) { at = am.audioSourceMusic[0].time; PlayerLoop.Frame(); }
         Assert.Equal(5 - 1.5f, at, 1 / 30f);
     }
+
+    [Fact]
+    public void ASongPickedOrSwitchedToAfterTheMusicWasOffAdvancesOnTime()
+    {
+        Play.Start();
+        var am = Play.MusicOn();
+        foreach (var pick in new System.Action[] { am.OnNextSong, am.OnNextPlaylist })
+        {
+            am.OnStopPlay();
+            PlayerLoop.Run(3);
+            am.OnStopPlay();
+            PlayerLoop.Run(2);
+            pick();
+            PlayerLoop.Run(1.2f);
+            float at = 0;
+            while (am.bpm > 0) { at = am.audioSourceMusic[0].time; PlayerLoop.Frame(); }
+            Assert.Equal(5 - 1.5f, at, 1 / 30f);
+            PlayerLoop.Run(1.2f);
+        }
+    }
 }
 
 /// <summary>The rules of the pickups, the end and the ants.</summary>
