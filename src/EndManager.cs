@@ -42,7 +42,7 @@ public class EndManager : MonoBehaviour
         // Assumes the project-wide input actions define "Cancel"; otherwise FindAction returns
         // null and the subscription throws.
         cancelAction = InputSystem.actions.FindAction("Cancel");
-        cancelAction.performed += CancelAction_performed; ;
+        cancelAction.performed += CancelAction_performed;
     }
 
     // The actions are project-wide and outlive this object, so its handler goes with it.
